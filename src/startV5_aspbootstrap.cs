@@ -12,6 +12,7 @@ namespace ASPBootstrap
 	{
         private static MethodInfo _createInstance = null;
         private static object     _clrLoaderObject = null;
+        private static object     _setupLock = new object();
 
 		[DllImport("kernel32.dll")]
 		public static extern bool SetEnvironmentVariable(
@@ -57,6 +58,9 @@ namespace ASPBootstrap
                     {
                         pEnvNew += p + "\\code\\bin;";
                     }
+                    // Already there from an earlier setup.
+                    if (pEnv != null && pEnv.StartsWith(pEnvNew))
+                        pEnvNew = "";
                     // The bin folder of every install path is put ahead of the existing PATH, in
                     // configured order. For example, "C:\A;C:\B" gives
                     // "C:\A\code\bin;C:\B\code\bin;" followed by the old PATH.
@@ -79,11 +83,13 @@ namespace ASPBootstrap
             catch (Exception E)
             {
                 Console.WriteLine(E.ToString());
+                throw;
             }
         }
 		public static Object createInstance(String iDllName, String iTypeName)
 		{
 			// Setup runs again on every call until a loader method has been found.
+			lock (_setupLock)
 			if (_createInstance == null)
 			 	new Loader();
 			return _createInstance.Invoke(_clrLoaderObject, new Object[] {iDllName, iTypeName });
@@ -135,6 +141,8 @@ namespace ASPBootstrap
 
         public void Dispose()
         {
+            if (this._module != null)
+                this._module.Dispose();
             return;
         }
     } // IISModule
@@ -187,6 +195,7 @@ namespace ASPBootstrap
             catch (Exception E)
             {
                 Console.WriteLine(E);
+                throw;
             }
             return;
         }
